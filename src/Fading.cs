@@ -18,6 +18,13 @@ public class Fading : MonoBehaviour
         alpha = Mathf.Clamp01(alpha);
     }
 
+    void OnGUI()
+    {
+        GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, alpha);
+        GUI.depth = -1000;
+        GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), fadeOutTexture);
+    }
+
     /// <summary>
     /// Returns fadeSpeed so a caller can wait on it before loading a scene.
     /// </summary>

@@ -210,6 +210,7 @@ namespace UnityApp.HouseAd
                 () =>
                 {
                     _isOpen = true;
+                    enableImageClick = true;
                     busy = false;
                 }));
             }
@@ -220,6 +221,7 @@ namespace UnityApp.HouseAd
                 closeImage.color = whiteColor;
 
                 _isOpen = true;
+                enableImageClick = true;
                 busy = false;
             }
         }

@@ -99,20 +99,20 @@ namespace UnityApp.HouseAd
             int itemLength = items.Count;
             int adLength = allMoreGamesAd.Count;
 
-            // Loop length is the larger of the two counts.
-            int length = (itemLength <= adLength) ? adLength : itemLength;            
+            // One entry per ad: the given items first, then copies of the last one.
+            int length = adLength;
 
             for (int counter = 0; counter < length; counter++)
             {
                 MoreGameUiItem moreGameUiItem;
 
-                if (itemLength < counter)
+                if (counter < itemLength)
                 {
                     moreGameUiItem = items[counter];
                 }
                 else
                 {
-                    moreGameUiItem = MonoBehaviour.Instantiate(items[counter]);
+                    moreGameUiItem = MonoBehaviour.Instantiate(items[itemLength - 1]);
                     moreGameUiItem.transform.SetParent(holder);
                     moreGameUiItem.transform.localScale = Vector3.one;
                 }
@@ -296,6 +296,7 @@ namespace UnityApp.HouseAd
         {
             if (settings != null && settings.debug)
             {
+                Debug.Log(text);
             }
         }
 

@@ -192,7 +192,7 @@ namespace com.ralvetro.services.AdManager
 
                 AdManager.OnWatchedEntireVideo(false,AdManager.videoType);
             }
-            else if (events.Contains("USERCLOSEDEARLY "))
+            else if (events.Contains("USERCLOSEDEARLY"))
             {
 
                 AdManager.OnWatchedEntireVideo(false, AdManager.videoType);

@@ -1,8 +1,8 @@
 namespace com.ralvetro.services.AdManager
 {
     /// <summary>
-    /// Holds shared log messages; both Print overloads only check AdManager.debugMode and output
-    /// nothing.
+    /// Holds shared log messages; both Print overloads write through Debug.Log only when
+    /// AdManager.debugMode is set.
     /// </summary>
     public class DebugLog
     {
@@ -22,12 +22,13 @@ namespace com.ralvetro.services.AdManager
 
 
         /// <summary>
-        /// Arguments are accepted for call-site compatibility but never written out.
+        /// The network name and ad type are written before the message.
         /// </summary>
         public static void Print (AdNetworkName adsNetworkName, AdType adType, string logMsg)
         {
             if (AdManager.debugMode)
             {
+                UnityEngine.Debug.Log(adsManager + adsNetworkName + " " + adType + " : " + logMsg);
             }
         }
 
@@ -35,6 +36,7 @@ namespace com.ralvetro.services.AdManager
         {
             if (AdManager.debugMode)
             {
+                UnityEngine.Debug.Log(adsManager + logMsg);
             }
         }
 

@@ -1,0 +1,7 @@
+namespace com.ralvetro.services.AdManager
+{
+    public enum AdNetworkName
+    {
+        Applovin
+    }
+}

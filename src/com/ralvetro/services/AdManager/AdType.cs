@@ -1,0 +1,9 @@
+namespace com.ralvetro.services.AdManager
+{
+    public enum AdType
+    {
+        Banner,
+        Interstitial,
+        RewardVideo
+    }
+}
