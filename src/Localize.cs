@@ -184,8 +184,7 @@ public class Localize : MonoBehaviour {
     }
 
     public string GetTextWithVariableKey(string key) {
-        // Returns the captured local's name, always "key", not the string passed in.
-        string name = GetMemberName(() => key);
+        string name = key;
         return currentLanguageKeyPair[name];
     }
 
