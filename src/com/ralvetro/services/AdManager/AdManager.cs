@@ -75,33 +75,26 @@ namespace com.ralvetro.services.AdManager
         public static bool ShowInterstitial()
         {
             currentRequestedAd = AdType.Interstitial;
-            if (Instance == null)
-                return false;
-
-            foreach (AdNetworkName networkName in Instance.adPriorities.GetNetworkNamesByAdType(AdType.Interstitial))
-            {
-                foreach (AdNetwork adNetwork in Instance.adNetworks)
-                {
-                    if (adNetwork.NetworkName == networkName && adNetwork is IInterstitialAd interstitialAd && interstitialAd.ShowInterstitial())
-                        return true;
-                }
-            }
-
-            return false;
+            return Show(AdType.Interstitial, adNetwork => adNetwork is IInterstitialAd interstitialAd && interstitialAd.ShowInterstitial());
         }
 
         public static bool ShowRewardVideo(VideoType type)
         {
             currentRequestedAd = AdType.RewardVideo;
             videoType = type;
+            return Show(AdType.RewardVideo, adNetwork => adNetwork is IRewardVideoAd rewardVideoAd && rewardVideoAd.ShowRewardVideo());
+        }
+
+        private static bool Show(AdType adType, System.Func<AdNetwork, bool> show)
+        {
             if (Instance == null)
                 return false;
 
-            foreach (AdNetworkName networkName in Instance.adPriorities.GetNetworkNamesByAdType(AdType.RewardVideo))
+            foreach (AdNetworkName networkName in Instance.adPriorities.GetNetworkNamesByAdType(adType))
             {
                 foreach (AdNetwork adNetwork in Instance.adNetworks)
                 {
-                    if (adNetwork.NetworkName == networkName && adNetwork is IRewardVideoAd rewardVideoAd && rewardVideoAd.ShowRewardVideo())
+                    if (adNetwork.NetworkName == networkName && show(adNetwork))
                         return true;
                 }
             }
