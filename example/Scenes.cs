@@ -193,7 +193,7 @@ public static class Scenes
         fb.profileBar = Art("profileBar");
         fb.userProfileBar = Art("userProfileBar");
 
-        GameObject row = EngineHost.Prefab(Go("FBRow"));
+        GameObject row = Go("FBRow");
         DataFB data = row.AddComponent<DataFB>();
         Add<Image>("Bar", row);
         data.rank = Label("Rank", row);
@@ -206,15 +206,15 @@ public static class Scenes
         data.logoutButton = Button("Logout", row, data.Logout);
         data.inviteButton.SetActive(false);
         data.logoutButton.SetActive(false);
-        fb.FBScrollRow = row;
+        fb.FBScrollRow = EngineHost.Prefab(row);
 
         GiftNotification gifts = Add<GiftNotification>("Gifts", fb.gameObject);
-        GiftPopup popup = EngineHost.Prefab(Go("GiftPopup", null, false)).AddComponent<GiftPopup>();
+        GiftPopup popup = Go("GiftPopup", null, false).AddComponent<GiftPopup>();
         popup.userName = Label("UserName", popup.gameObject);
         popup.userPic = Add<Image>("UserPic", popup.gameObject);
         popup.giftStar = Label("GiftStar", popup.gameObject);
         Button("CloseGift", popup.gameObject, popup.DeleteSelf);
-        gifts.GiftPopup = popup.gameObject;
+        gifts.GiftPopup = EngineHost.Prefab(popup.gameObject);
 
         FightPopup fight = Add<FightPopup>("FightPopup", fb.gameObject, false);
         fight.rank1Icon = Add<Image>("Rank1Icon", fight.gameObject);

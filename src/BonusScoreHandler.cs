@@ -40,7 +40,7 @@ public class BonusScoreHandler : MonoBehaviour {
             Vector3 initPos = bonusObject.transform.localPosition;
 
             bonusObject.transform.Move(this, 0.5f, initPos, upDirection, null);
-            bonusObject.image.FadeAlpha(this, 0.5f, 0, 1f, () => {
+            bonusObject.image.FadeAlpha(this, 0.5f, 1f, 0, () => {
                 bonusObject.transform.position = new Vector3(100f, 100f, 100f);
                 bonusObject.SetActive(false);
             });

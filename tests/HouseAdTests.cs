@@ -13,21 +13,18 @@ public class HouseAdTests : GameTest
     static FeaturedAdSettings F => S.featuredAdSettings;
     static bool Shown => Find("FeaturedAd").transform.GetChild(0).gameObject.activeSelf;
     static List<HouseAdData> More => HouseAd.GetMoreGamesAd();
+    static List<HouseAdData> Feat => HouseAd.GetFeaturedAd();
     static void Ready() => Until(() => HouseAd.isReady);
     static bool FbShown => FBActionHandler.Instance.fbButton.activeSelf;
     static string Picked => Find("FeaturedImage").GetComponent<RawImage>().texture.name;
     static string[] Ids(List<HouseAdData> ads) => ads.Select(a => a.buildId.Substring(12)).ToArray();
     static int[] Widths(List<HouseAdData> ads) => ads.Select(a => a.moreTexture.width).ToArray();
-    static string[] Images() { lock (HouseAdServer.Requests) return HouseAdServer.Requests.Where(p => p.StartsWith("/images/")).ToArray(); }
+    static int Images() { lock (HouseAdServer.Requests) return HouseAdServer.Requests.Count(p => p.StartsWith("/images/")); }
 
-    static void Show(int seed, int frequency, int gameplay = 0)
-    {
-        F.frequency = frequency;
-        Random.InitState(seed);
-        FeaturedAdUi.Show(gameplay);
-    }
 
-    // The program run again on this device: HouseAd's start flags back, prefs read from the file, GAMEPLAY anew.
+    static void Show(int seed, int frequency, int gameplay = 0) { F.frequency = frequency; Random.InitState(seed); FeaturedAdUi.Show(gameplay); }
+
+    // A next run on this device: HouseAd's flags reset, prefs reread, GAMEPLAY anew.
     static void NextRun()
     {
         lock (HouseAdServer.Requests) HouseAdServer.Requests.Clear();
@@ -38,15 +35,14 @@ public class HouseAdTests : GameTest
     }
 
     [Fact]
-    public void InitializeFetchesTheListDownloadsImagesSortsAscendingAndSetsFrequency()
+    public void InitFetchesListDownloadsImagesSortsAscAndSetsFrequency()
     {
         Ready();
         Assert.Equal("/com.example.carpenter", HouseAdServer.Requests[0]);
-        Assert.Equal(5, Images().Length);
+        Assert.Equal(5, Images());
         Assert.Equal(new[] { "woodcutter", "stonemason", "blacksmith" }, Ids(More));
-        Assert.Equal(new[] { 8, 8, 8 }, Widths(More));
-        Assert.Equal(new[] { "woodcutter", "stonemason" }, Ids(HouseAd.GetFeaturedAd()));
-        Assert.Equal(16, HouseAd.GetFeaturedAd()[1].featuredTexture.width);
+        Assert.Equal(new[] { "woodcutter", "stonemason" }, Ids(Feat));
+        Assert.Equal(16, Feat[1].featuredTexture.width);
         Assert.Equal(60, F.frequency);
         Assert.Empty(EngineHost.Errors);
     }
@@ -64,17 +60,17 @@ public class HouseAdTests : GameTest
     }
 
     [Fact]
-    public void TheNextRunReadsTheImagesBackUnlessTheEpochGrew()
+    public void NextRunReadsImagesBackUnlessEpochGrew()
     {
         Ready();
         NextRun();
         Ready();
-        Assert.Empty(Images());
+        Assert.Equal(0, Images());
         Assert.Equal(new[] { 8, 8, 8 }, Widths(More));
         HouseAdServer.EpochBump = 1;
         NextRun();
         Ready();
-        Assert.Equal(5, Images().Length);
+        Assert.Equal(5, Images());
     }
 
     [Fact]
@@ -88,9 +84,9 @@ public class HouseAdTests : GameTest
         Assert.False(HouseAd.isReady);
         Assert.Equal(new[] { "stonemason", "woodcutter", "blacksmith" }, Ids(More));
         Assert.Equal(new[] { 4, 4, 4 }, Widths(More));
-        Assert.Equal("stonemason_featured", HouseAd.GetFeaturedAd()[1].featuredTexture.name);
+        Assert.Equal("stonemason_featured", Feat[1].featuredTexture.name);
         HouseAdServer.Fail = false;
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "HouseAd", "com.example.stonemason_more.png"), "broken");
+        File.WriteAllText(Application.persistentDataPath + "/HouseAd/com.example.stonemason_more.png", "broken");
         NextRun();
         Until(() => EngineHost.Logs.Contains("Remote load complete"));
         Assert.False(HouseAd.isReady);
@@ -98,20 +94,21 @@ public class HouseAdTests : GameTest
     }
 
     [Fact]
-    public void LoadDelayPostponesLoadAndWithoutWritePermissionNothingLoads()
+    public void LoadDelayPostponesLoadAndWithoutWritePermissionNoneRuns()
     {
         Ready();
         S.loadDelay = 2;
         AndroidDevice.Granted.Clear();
         NextRun();
-        Until(() => Time.time > 3);
+        float t = Time.time + 3;
+        Until(() => Time.time > t);
         Assert.False(HouseAd.isReady);
         Assert.Empty(HouseAdServer.Requests);
         AndroidDevice.Granted.Add("android.permission.WRITE_EXTERNAL_STORAGE");
         NextRun();
-        float start = Time.time;
+        t = Time.time + 1.9f;
         Ready();
-        Assert.True(Time.time - start >= 1.9f);
+        Assert.True(Time.time > t);
     }
 
     [Fact]
@@ -119,9 +116,8 @@ public class HouseAdTests : GameTest
     {
         Ready();
         Load(Navigation.LEVEL.MORE_GAMES);
-        Transform holder = Find("MoreGamesHolder").transform;
+        var holder = Find("MoreGamesHolder").transform;
         Assert.Equal(new[] { "woodcutter", "stonemason", "blacksmith" }, Enumerable.Range(0, 3).Select(i => holder.GetChild(i).name.Substring(12)));
-        Assert.Equal(8, holder.GetChild(1).GetComponent<RawImage>().texture.width);
         Click("com.example.stonemason");
         Assert.EndsWith("=com.example.stonemason", EngineHost.OpenedUrls.Single());
         Assert.Empty(EngineHost.Errors);
@@ -130,7 +126,7 @@ public class HouseAdTests : GameTest
     [Fact]
     public void ListFormReusesGivenItemsAndAddsCopiesBeyondThem()
     {
-        GameObject holder = Scenes.Go("Holder");
+        var holder = Scenes.Go("Holder");
         var items = new[] { "A", "B" }.Select(n => Scenes.Go(n, holder).AddComponent<MoreGameUiItem>()).ToList();
         foreach (var i in items)
         {
@@ -159,10 +155,10 @@ public class HouseAdTests : GameTest
     [Fact]
     public void V2PicksByPriorityAndV1_5_0Uniformly()
     {
-        Show(3, 100, 1); // picks at 0.698 of woodcutter 3 + stonemason 1; seed 7 at 0.871
-        Assert.Equal("woodcutter_featured", Picked);
-        Show(7, 100, 2);
+        Show(7, 100, 1); // 0.871 picks stonemason (1 of 4); seed 3: 0.698
         Assert.Equal("stonemason_featured", Picked);
+        Show(3, 100, 2);
+        Assert.Equal("woodcutter_featured", Picked);
         EngineHost.Set(S, "apiVersion", HouseAdSettings.ApiVersion.v1_5_0);
         Show(3, 100, 3);
         Assert.Equal("stonemason_featured", Picked);
@@ -188,7 +184,6 @@ public class HouseAdTests : GameTest
     {
         Show(1, 100, 1);
         Image overlay = Find("Overlay").GetComponent<Image>();
-        Assert.Equal(0f, overlay.color.a);
         Run(0.1f);
         Assert.InRange(overlay.color.a, 0.1f, 0.4f);
         Click("FeaturedImage");

@@ -21,25 +21,24 @@ public class NavigationTests : GameTest
     [Fact]
     public void LoadLevelByNameByLevelAndWithAWaitFadesInLoadsOnceAndFadesTheNewSceneIn()
     {
-        var loads = new (Action load, string scene, float wait)[] {
-            (() => Navigation.Instance.LoadLevel("STAT"), "STAT", 0f),
-            (() => Navigation.Instance.LoadLevel(LEVEL.LANGUAGE), "LANGUAGE", 0f),
-            (() => Navigation.Instance.LoadLevelWithWait(LEVEL.PURCHASE, 0.5f), "PURCHASE", 0.5f) };
-        foreach (var (load, scene, wait) in loads)
+        var loads = new (Action<LEVEL> load, LEVEL level, float wait)[] {
+            (l => Navigation.Instance.LoadLevel(l.ToString()), LEVEL.STAT, 0f), (l => Navigation.Instance.LoadLevel(l), LEVEL.LANGUAGE, 0f),
+            (l => Navigation.Instance.LoadLevelWithWait(l, 0.5f), LEVEL.PURCHASE, 0.5f) };
+        foreach (var (load, level, wait) in loads)
         {
             Run(1f);
             string from = Scene;
             Image panel = Navigation.Instance.loadingPanel;
             FBActionHandler.Instance.fbButton.SetActive(true);
-            load();
-            Navigation.Instance.LoadLevel(LEVEL.FORTUNE_WHEEL);
+            load(level);
+            load(LEVEL.FORTUNE_WHEEL);
             Run(wait);
             Assert.Equal(0f, panel.color.a);
             Run(0.2f);
             Assert.True(panel.color.a > 0.5f);
             Assert.Equal(from, Scene);
             Run(0.15f);
-            Assert.Equal(scene, Scene);
+            Assert.Equal(level.ToString(), Scene);
             Assert.True(Navigation.Instance.loadingPanel.color.a > 0.5f);
             Assert.False(FBActionHandler.Instance.fbButton.activeSelf);
             Run(0.3f);

@@ -35,16 +35,16 @@ public class StoreTests : GameTest
         BonusScoreHandler bonus = BonusScoreHandler.Instance;
         bonus.ShowBonusEffect(2);
         PoolObject shown = bonus.activeBonusScoreObjectList.Single(o => o.gameObject.activeSelf);
-        Assert.Equal("bonus2", shown.image.sprite.texture.name);
+        Assert.Equal("bonus2", shown.image.sprite.name);
         Run(0.25f);
         Assert.InRange(shown.transform.localPosition.y, 1, 69);
         Assert.InRange(shown.image.color.a, 0.1f, 0.9f);
         Run(0.35f);
         Assert.False(shown.gameObject.activeSelf);
         Assert.Equal(new Vector3(100, 100, 100), shown.transform.position);
-        Assert.Equal(1f, shown.image.color.a);
+        Assert.Equal(0f, shown.image.color.a);
         bonus.ShowBonusEffect(9);
-        Assert.Equal("bonus4", shown.image.sprite.texture.name);
+        Assert.Equal("bonus4", shown.image.sprite.name);
     }
 
     [Fact]
