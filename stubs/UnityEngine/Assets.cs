@@ -13,8 +13,6 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        byte[] encoded;
-
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         // Reads the size from a PNG header; the pixels themselves are kept as given.
@@ -23,11 +21,9 @@ namespace UnityEngine
             if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
             width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
             height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-            encoded = data;
             return true;
         }
 
-        public byte[] EncodeToPNG() => encoded;
     }
 
     public sealed class Sprite : Object
@@ -60,9 +56,8 @@ namespace UnityEngine
 
         public int renderQueue { get; set; } = 2000;
         public void SetFloat(string property, float value) => floats[property] = value;
-        public float GetFloat(string property) => floats.TryGetValue(property, out float v) ? v : 0;
         public void SetInt(string property, int value) => floats[property] = value;
-        public int GetInt(string property) => (int)GetFloat(property);
+        public int GetInt(string property) => floats.TryGetValue(property, out float v) ? (int)v : 0;
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
@@ -75,7 +70,6 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool mute;
         // Host side: every clip played, in order.
         public readonly List<AudioClip> played = new List<AudioClip>();
         public void PlayOneShot(AudioClip clip) => played.Add(clip);

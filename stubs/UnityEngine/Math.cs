@@ -8,7 +8,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
@@ -42,7 +41,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         internal static Vector3 Divide(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
         public override bool Equals(object o) => o is Vector3 v && this == v;
         public override int GetHashCode() => (x, y, z).GetHashCode();
@@ -153,8 +151,6 @@ namespace UnityEngine
         public static float Asin(float f) => (float)Math.Asin(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static bool Approximately(float a, float b) => Math.Abs(a - b) < 1e-5f;
     }
 
     public static class Random
@@ -163,6 +159,5 @@ namespace UnityEngine
         public static void InitState(int seed) => random = new System.Random(seed);
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
-        public static float value => (float)random.NextDouble();
     }
 }

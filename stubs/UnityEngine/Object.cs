@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = a is null || a.destroyed, bNull = b is null || b.destroyed;
@@ -140,8 +138,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.SelfAndDescendants()
             .Where(t => includeInactive || t.gameObject.activeInHierarchy)
             .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
@@ -182,8 +178,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
@@ -218,19 +212,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
 
-        public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
-
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.owner == this);
-
         public void Invoke(string methodName, float time) => EngineHost.Invoke(this, methodName, time);
-
-        public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
-
-        public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
-
-        public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public enum Space { World, Self }

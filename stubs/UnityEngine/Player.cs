@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -88,12 +87,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Store(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
         public static int GetInt(string key, int defaultValue = 0) => Read(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-        public static void SetFloat(string key, float value) => Store(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
-        public static float GetFloat(string key, float defaultValue = 0) => Read(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         public static void SetString(string key, string value) => Store(key, "s:" + value);
         public static string GetString(string key, string defaultValue = "") => Read(key, 's') ?? defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void Save() { }
 
         public static void DeleteKey(string key)
         {
@@ -166,13 +162,11 @@ namespace UnityEngine
     {
         // A key the host presses goes down and comes up within one frame.
         public static bool GetKeyUp(KeyCode key) => EngineHost.keysThisFrame.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => EngineHost.keysThisFrame.Contains(key);
     }
 
     public static class Debug
     {
         public static void Log(object message) => Write("" + message);
-        public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
 
         static void Write(string line)
