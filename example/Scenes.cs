@@ -129,7 +129,7 @@ public static class Scenes
         n.UISound = n.buttons[5].GetComponent<Image>();
         n.UIParentProgressBar = Go("ProgressBar", n.canvas, false);
         n.UIProgressBarLoading = Go("Loading", n.UIParentProgressBar);
-        n.UIProgressBarPanel = Add<Image>("ProgressPanel", n.UIParentProgressBar);
+        n.UIProgressBarPanel = n.NotificationPanel;
     }
 
     // ---- GAMEPLAY ----
@@ -258,6 +258,8 @@ public static class Scenes
     static void Push()
     {
         PushNotificationHandler handler = Add<PushNotificationHandler>("PushNotificationHandler", null);
+        Set(handler, "oneSignalId_Android", "onesignal-android-app-id");
+        Set(handler, "googleAppId", "google-project-number");
         Set(handler, "SCENE_TO_SHOW_PN", Navigation.LEVEL.GAMEPLAY.ToString());
         Set(handler, "averageScoreThreshold", 100);
         Set(handler, "expertScoreThreshold", 300);

@@ -513,9 +513,12 @@ public class FBActionHandler : MonoBehaviour
         // PublishAuthCallBack can send it after an auth result.
         if(!Instance.IsLoggedIn || score == 0) return;
         myScore = score;
-        // The score is posted only if the current token already has publish_actions.
+        // The score is posted at once if the current token already has publish_actions; otherwise
+        // publish_actions is asked for first.
         if (AccessToken.CurrentAccessToken.Permissions.Contains("publish_actions")) {
             FBManager.Instance.SendScore(score);
+        } else {
+            FB.LogInWithPublishPermissions(new List<string>(){"publish_actions"}, PublishAuthCallBack);
         }
     }
 

@@ -225,8 +225,11 @@ public class FBManager : MonoBehaviour {
 
 	void ShareCallback (IResult result) {
 		if (result.Cancelled) {
+			FBActionHandler.FireFBEvent(FB_EVENTS.SHARE_CANCELLED);
 		} else if (!string.IsNullOrEmpty (result.Error)) {
+			FBActionHandler.FireFBEvent(FB_EVENTS.SHARE_FAILED);
 		} else if (!string.IsNullOrEmpty (result.RawResult)) {
+			FBActionHandler.FireFBEvent(FB_EVENTS.SHARE_SUCCESS);
 		}
 		
 	}
@@ -374,8 +377,11 @@ public class FBManager : MonoBehaviour {
 
 	void InviteCallback (IResult result) {
 		if (result.Cancelled) {
+			FBActionHandler.FireFBEvent(FB_EVENTS.INVITE_CANCELLED);
 		} else if (!string.IsNullOrEmpty (result.Error)) {
+			FBActionHandler.FireFBEvent(FB_EVENTS.INVITE_FAILED);
 		} else if (!string.IsNullOrEmpty (result.RawResult)) {
+			FBActionHandler.FireFBEvent(FB_EVENTS.INVITE_SUCCESS);
 		}
 		
 	}
@@ -476,8 +482,8 @@ public class FBManager : MonoBehaviour {
 
 	public void GetFriends()
 	{
-		// Returns only the first page of ten friends, with 128px pictures. The callback only
-		// checks for errors.
+		// Returns only the first page of ten friends, with 128px pictures. The callback keeps
+		// them in friendList.
 		string queryString = "/me/friends?fields=id,first_name,picture.width(128).height(128)" + "&limit=10";
 		FB.API(queryString,HttpMethod.GET,GetFriendsCallback);
 	}
@@ -489,6 +495,7 @@ public class FBManager : MonoBehaviour {
 			Debug.LogError(result.Error);
 			return;
 		}
+		friendList = FBIntegration.Util.DeserializeScores(result.RawResult);
 	}
 
 	private void checkSendScorePermission() {

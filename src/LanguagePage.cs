@@ -28,6 +28,7 @@ public class LanguagePage : MonoBehaviour {
 		Localize.Instance.ChangeLanguage (g.name);
 		// The title is re-read after the switch so it shows in the newly chosen language.
 		languageTitle.text = Localize.Instance.GetTextValue ("language");
+		FBActionHandler.Instance.UpdateScoreLocalization ();
 		SelectAndDeselect (g);
 	}
 

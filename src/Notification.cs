@@ -349,8 +349,7 @@ public class Notification : TimeScaleIndependentUpdate {
 
     /// <summary>
     /// Handles the confirm button for the current popup type. isClicked blocks repeat presses until
-    /// the close callback runs; if the close coroutine exits early because a fade is busy, the
-    /// guard stays set.
+    /// the close callback runs.
     /// </summary>
     public void Submit(bool loadMainMenu = false) {
 
@@ -490,10 +489,10 @@ public class Notification : TimeScaleIndependentUpdate {
 
     private IEnumerator ClosingPopUp(Action<bool> isClosed) {
 
-        // If a fade is still running, for example the 0.2 second opening fade, the close is
-        // dropped and the callback is never called.
-        if (isNotificationFadeBusy)
-            yield break;
+        // If a fade is still running, for example the 0.2 second opening fade, the close waits
+        // for it to end.
+        while (isNotificationFadeBusy)
+            yield return null;
 
         RateApp.isNeedToShow = false;
         // The overshoot is skipped when nothing is open, but the shrink and fade still run.

@@ -99,11 +99,11 @@ public class FacebookTests : GameTest
     }
 
     [Fact]
-    public void ScoreLocalizationFollowsALanguageChange()
+    public void ScoreLocalizationFollowsALanguageChangeOnTheLanguagePage()
     {
         LogIn();
-        Localize.Instance.ChangeLanguage("German");
-        Fb.UpdateScoreLocalization();
+        Load(Navigation.LEVEL.LANGUAGE);
+        Click("German");
         Assert.Equal(new[] { "Anna", "DU", "Ben", "Cara" }, Rows().Select(r => r.userName.text));
         Assert.Equal(new[] { "PUNKTE    300", "PUNKTE    120", "PUNKTE    80", "" }, Rows().Select(r => r.scoreText.text));
         Assert.Equal("VERBINDEN", Fb.connectText.text);
@@ -124,17 +124,20 @@ public class FacebookTests : GameTest
     }
 
     [Fact]
-    public void SendScoreDoesNothingLoggedOutForZeroOrWithoutPublishPermission()
+    public void SendScoreDoesNothingLoggedOutOrForZeroAndAsksForPublishPermissionFirst()
     {
         Run(1f);
         Fb.SendScore(500);
         LogIn();
         Fb.SendScore(0);
+        Run(0.5f);
+        Assert.Equal(120, FacebookHost.Users["p1"].Score);
         FacebookHost.Permissions.Remove("publish_actions");
         Fb.SendScore(600);
         Run(0.5f);
-        Assert.Equal(120, FacebookHost.Users["p1"].Score);
-        Assert.DoesNotContain(SCORE_SEND_FAILED, events);
+        Assert.Equal(600, FacebookHost.Users["p1"].Score);
+        Assert.Contains("publish_actions", AccessToken.CurrentAccessToken.Permissions);
+        Assert.Contains(SCORE_SEND_SUCCESS, events);
     }
 
     [Fact]
@@ -178,6 +181,25 @@ public class FacebookTests : GameTest
         Run(0.2f);
         Assert.Equal(new[] { ("feed", "https://fb.me/APP_LINK_ID"), ("invite", "https://fb.me/carpenter") },
             FacebookHost.Posts.Select(p => (p.Kind, p.Link)));
+        Assert.Equal((SHARE_SUCCESS, INVITE_SUCCESS), (events[3], events.Last()));
+        Assert.Contains("Facebook_Invited", Analytics.Sent);
+    }
+
+    [Fact]
+    public void FeedShareAndAppInviteReportCancelsAndFailuresWithTheErrorPopup()
+    {
+        LogIn();
+        FacebookHost.CancelDialogs = true;
+        FBManager.Instance.Share();
+        FBManager.Instance.Invite();
+        Run(0.2f);
+        Assert.False(ErrorShown);
+        FacebookHost.NetworkUp = false;
+        FBManager.Instance.Share();
+        FBManager.Instance.Invite();
+        Run(0.2f);
+        Assert.Equal(new[] { SHARE_CANCELLED, INVITE_CANCELLED, SHARE_FAILED, INVITE_FAILED }, events.Skip(3));
+        Assert.True(ErrorShown);
     }
 
     [Fact]
@@ -270,13 +292,14 @@ public class FacebookTests : GameTest
     }
 
     [Fact]
-    public void ConnectionCheckFiresHostFoundOrUnknownHostGetFriendsStoresInvitables()
+    public void ConnectionCheckFiresHostFoundOrUnknownHostGetFriendsStoresFriendsAndInvitables()
     {
         LogIn();
-        FBManager.Instance.invitableFriendList = null;
+        FBManager.Instance.friendList = FBManager.Instance.invitableFriendList = null;
         Fb.GetFriends();
         Fb.CheckFBConnection();
         Run(0.2f);
+        Assert.Equal(new[] { "Anna", "Ben", "Cara" }, FBManager.Instance.friendList.Select(f => ((Dictionary<string, object>)f)["name"]));
         Assert.Equal("Dan", ((Dictionary<string, object>)Assert.Single(FBManager.Instance.invitableFriendList))["name"]);
         FacebookHost.NetworkUp = false;
         Fb.CheckFBConnection();

@@ -202,9 +202,11 @@ public class HouseAdTests : GameTest
         F.openTransition = false;
         Show(1, 100, 1);
         Assert.False(FbShown);
+        string picked = Picked.Split('_')[0];
         Click("FeaturedImage");
         Assert.False(Shown);
         Assert.True(FbShown);
+        Assert.EndsWith("=com.example." + picked, EngineHost.OpenedUrls.Single());
         foreach (int k in new[] { 2, 3 })
         {
             GlobalData.isInTutorial = k == 2;

@@ -46,8 +46,7 @@ public class LocalizationTests : GameTest
         Click("French");
         Assert.Equal("LANGUE", page.languageTitle.text);
         Highlighted(page, "French");
-        PlayerPrefs.Reload();
-        Load(LEVEL.GAMEPLAY);
+        World.Start();
         Assert.Equal("French", Localize.currentLanguage);
         Assert.Contains("MEILLEUR SCORE", Program.Screen());
         Assert.Empty(EngineHost.Errors);

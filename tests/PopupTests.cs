@@ -71,7 +71,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void ProgressBarCallsBackAfterItsAnimationAndHides()
+    public void ProgressBarCallsBackAfterItsAnimationDimsAndHidesClearEachTime()
     {
         bool? shown = null;
         N.ShowProgressBar(b => shown = b);
@@ -79,9 +79,27 @@ public class PopupTests : GameTest
         Assert.Null(shown);
         Run(0.2f);
         Assert.True(shown == true && N.UIParentProgressBar.activeSelf);
+        Assert.Equal(0.9f, N.NotificationPanel.color.a, 2);
         N.HideProgressBar();
         Run(0.5f);
         Assert.False(N.UIParentProgressBar.activeSelf);
+        Assert.True(N.NotificationPanel.color.a <= 0);
+        N.ShowProgressBar(b => { });
+        Run(0.5f);
+        Assert.Equal(0.9f, N.NotificationPanel.color.a, 2);
+    }
+
+    [Fact]
+    public void OkPressedDuringTheOpeningFadeClosesOnceTheFadeEnds()
+    {
+        foreach (int i in new[] { 1, 2 })
+        {
+            N.OpenPopUp("a", "b", T.SUCCESS);
+            Run(0.05f);
+            Click("PopUpOk");
+            Run(1f);
+            Assert.False(N.isOpened || N.canvas.activeSelf, "try " + i);
+        }
     }
 
     [Fact]

@@ -14,7 +14,7 @@ public class StartTests : GameTest
         Assert.Contains("BEST SCORE", Program.Screen());
         Assert.Equal(0f, Navigation.Instance.loadingPanel.color.a);
         Assert.True(FB.IsInitialized);
-        Assert.Equal(1, OneSignalHost.Inits);
+        Assert.Equal((1, "onesignal-android-app-id", "google-project-number"), (OneSignalHost.Inits, OneSignalHost.AppId, OneSignalHost.GoogleProjectNumber));
         Assert.Equal(1, AppLovinHost.Inits);
         Assert.Empty(EngineHost.Errors);
     }

@@ -96,12 +96,6 @@ namespace UnityEngine
             if (Values.Remove(key)) File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
         }
 
-        public static void DeleteAll()
-        {
-            values = new Dictionary<string, string>();
-            if (File.Exists(FilePath)) File.Delete(FilePath);
-        }
-
         // Host side: forget the in-memory copy so the next read comes from the file, as after a restart.
         public static void Reload() => values = null;
     }

@@ -230,6 +230,7 @@ namespace UnityApp.HouseAd
         {
             if (enableImageClick)
             {
+                Application.OpenURL(randomFeaturedAd.GetPlatformBasedUrl());
                 OnClickCloseButton();
             }
         }
