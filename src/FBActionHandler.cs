@@ -148,7 +148,8 @@ public class FBActionHandler : MonoBehaviour
                 string toName = to["name"] as string;
                 string toID = to["id"] as string;
                 FB.API(obID + "?fields=object,from", HttpMethod.GET, (IGraphResult graphResult) => {
-                    if (graphResult.ResultDictionary.ContainsKey("object")) {
+                    if (graphResult.Error != null) {}
+                    else if (graphResult.ResultDictionary.ContainsKey("object")) {
                         Dictionary<string, object> check = graphResult.ResultDictionary["object"] as Dictionary<string, object>;
                         if (check.ContainsKey("type")) {
 
@@ -386,9 +387,9 @@ public class FBActionHandler : MonoBehaviour
                         if (pictureResult.Error != null) {}
                         else {
                             Sprite spriteData = Sprite.Create(pictureResult.Texture, new Rect(0, 0, 128, 128),new Vector2(0, 0));
-                            // The same ID may already have been added by an earlier request still
-                            // in flight, and in that case Add throws.
-                            spriteList.Add(myID, spriteData);
+                            // The same ID may already have been set by an earlier request still
+                            // in flight; the later picture replaces it.
+                            spriteList[myID] = spriteData;
                             // The row may have been destroyed by a reload before the picture
                             // arrives; Unity's null check on the Image skips that case.
                             if (UserAvatar) {
@@ -490,7 +491,7 @@ public class FBActionHandler : MonoBehaviour
                         if (pictureResult.Error != null) {}
                         else {
                             Sprite spriteData = Sprite.Create(pictureResult.Texture, new Rect(0, 0, 128, 128),new Vector2(0, 0));
-                            spriteList.Add(myID, spriteData);
+                            spriteList[myID] = spriteData;
                             if (UserAvatar) {
                                 UserAvatar.sprite = spriteList[myID];
                             }

@@ -17,7 +17,7 @@ public class FBManager : MonoBehaviour {
 	public string ID { get; set; }
 	public string Score { get; set; }
 	public Sprite ProfilePic { get; set; }
-	public string AppLinkURL { get; set; }
+	public string AppLinkURL { get; set; } = "https://fb.me/APP_LINK_ID";
 	public List<object> scoresList { get; set; }
 	public List<object> friendList { get; set; } //List of my friends playing this game
 	public List<object> invitableFriendList { get; set; }
@@ -174,8 +174,7 @@ public class FBManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// AppLinkURL stays null until this runs. Share and Invite build a Uri from it, and new
-	/// Uri(null) throws.
+	/// AppLinkURL holds the default link until this runs. Share and Invite build a Uri from it.
 	/// </summary>
 	void DealWithAppLink(IAppLinkResult result)
 	{

@@ -26,12 +26,12 @@ public class Fading : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns fadeSpeed so a caller can wait on it before loading a scene.
+    /// Returns the seconds a full fade takes, so a caller can wait on it before loading a scene.
     /// </summary>
     public float BeginFade(int direction)
     {
         fadeDir = direction;
-        return fadeSpeed;
+        return 1f / fadeSpeed;
     }
 
     void OnEnable()

@@ -17,11 +17,15 @@ public class HouseAdData
     public Texture2D featuredTexture = null;
 
     /// <summary>
-    /// Returns the Android url on every platform.
+    /// Returns the iOS url on iOS, the Android url elsewhere.
     /// </summary>
     public string GetPlatformBasedUrl()
     {
+#if UNITY_IOS
+        return iOSUrl;
+#else
         return androidUrl;
+#endif
     }
 
     

@@ -160,12 +160,11 @@ public class Localize : MonoBehaviour {
         currentLanguage = languageKey;
         PlayerPrefs.SetString(LANGUAGE_KEY, currentLanguage);
 
-        // Lines are split on Environment.NewLine, so the resource files must use the platform's
-        // line ending or everything lands on one line.
-        var messages = new string[GetAllText().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Length];
+        // Lines are split on both \r\n and \n, whatever the platform's line ending.
+        var messages = new string[GetAllText().Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Length];
 
         for (var i = 0; i < messages.Length; i++) {
-            messages[i] = GetAllText().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[i];
+            messages[i] = GetAllText().Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries)[i];
         }
 
         for (var i = 0; i < messages.Length; i++) {
@@ -209,7 +208,6 @@ public class Localize : MonoBehaviour {
     }
 
     private string GetPath() {
-        // No separator is added between the folder and the file name.
-        return Application.persistentDataPath + currentLanguage + ".csv";
+        return System.IO.Path.Combine(Application.persistentDataPath, currentLanguage + ".csv");
     }
 }

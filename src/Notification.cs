@@ -451,7 +451,7 @@ public class Notification : TimeScaleIndependentUpdate {
     private IEnumerator ShowingProgressBar(Action<bool> isShown) {
 
         canvas.SetActive(true);
-        StartCoroutine(Actions._FadeTo(NotificationPanel, 0.9f, 0.2f));
+        StartCoroutine(Actions._FadeTo(UIProgressBarPanel, 0.9f, 0.2f));
         UIParentProgressBar.SetActive(true);
         StartCoroutine(Actions._ZoomTo(UIProgressBarLoading, PV.V_1P3_1P3_1P3, 0.2f));
         yield return PV.W_P2;
@@ -471,6 +471,7 @@ public class Notification : TimeScaleIndependentUpdate {
 		StartCoroutine (Actions._FadeTo (UIProgressBarPanel, -0.1f, 0.2f));
 		yield return PV.W_P2;
 		UIParentProgressBar.SetActive(false);
+		canvas.SetActive(false);
 	}
 
     /// <summary>

@@ -172,6 +172,7 @@ public class FacebookTests : GameTest
     [Fact]
     public void ShareAndInviteUseTheAppLinkOrTheDefaultOne()
     {
+        FBManager.Instance.Share(); // before login: the default link
         LogIn();
         FBManager.Instance.Share();
         FacebookHost.AppLink = "https://fb.me/carpenter";
@@ -179,9 +180,9 @@ public class FacebookTests : GameTest
         Run(0.2f);
         FBManager.Instance.Invite();
         Run(0.2f);
-        Assert.Equal(new[] { ("feed", "https://fb.me/APP_LINK_ID"), ("invite", "https://fb.me/carpenter") },
+        Assert.Equal(new[] { ("feed", "https://fb.me/APP_LINK_ID"), ("feed", "https://fb.me/APP_LINK_ID"), ("invite", "https://fb.me/carpenter") },
             FacebookHost.Posts.Select(p => (p.Kind, p.Link)));
-        Assert.Equal((SHARE_SUCCESS, INVITE_SUCCESS), (events[3], events.Last()));
+        Assert.Equal((SHARE_SUCCESS, SHARE_SUCCESS, INVITE_SUCCESS), (events[0], events[4], events.Last()));
         Assert.Contains("Facebook_Invited", Analytics.Sent);
     }
 

@@ -37,6 +37,8 @@ public class HouseAdTests : GameTest
     [Fact]
     public void InitFetchesListDownloadsImagesSortsAscAndSetsFrequency()
     {
+        Until(() => Images() > 0);
+        Assert.Equal(3, More.Count); // the bundled list, read while the images download
         Ready();
         Assert.Equal("/com.example.carpenter", HouseAdServer.Requests[0]);
         Assert.Equal(5, Images());
@@ -139,6 +141,9 @@ public class HouseAdTests : GameTest
         Assert.Equal("blacksmith_more", holder.transform.GetChild(2).GetComponent<RawImage>().texture.name);
         Click("com.example.blacksmith");
         Assert.EndsWith("=com.example.blacksmith", EngineHost.OpenedUrls.Single());
+        var extra = Scenes.Go("Extra").AddComponent<MoreGameUiItem>(); // one item more than there are ads is left alone
+        HouseAd.PrepareMoreGamesAd(holder.transform, holder.GetComponentsInChildren<MoreGameUiItem>().Append(extra).ToList());
+        Assert.Equal(("Extra", 3), (extra.name, holder.transform.childCount));
     }
 
     [Fact]

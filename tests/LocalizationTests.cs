@@ -90,5 +90,13 @@ public class LocalizationTests : GameTest
                 foreach (Match m in Regex.Matches((string)f.GetValue(null), @"#\w+|https?://[\w./]*\w|100"))
                     Assert.Contains(m.Value, Localize.Instance.GetTextValue(f.Name));
         }
+        string dir = Path.Combine(AppContext.BaseDirectory, "Resources", "Languages"), crlf = Path.Combine(dir, "CrlfEnglish.csv");
+        File.WriteAllText(crlf, File.ReadAllText(Path.Combine(dir, "English.csv")).Replace("\n", "\r\n"));
+        try
+        {
+            Localize.Instance.ChangeLanguage("CrlfEnglish");
+            Assert.Equal(("TAP", "GAME OVER"), (Localize.Instance.GetTextValue("tap"), Localize.Instance.GetTextValue("game_over")));
+        }
+        finally { File.Delete(crlf); }
     }
 }

@@ -139,7 +139,7 @@ public class NavigationTests : GameTest
         float start = alpha();
         Run(0.5f);
         Assert.True(alpha() < start - 0.3f);
-        Assert.Equal(fading.fadeSpeed, fading.BeginFade(1));
+        Assert.Equal(1.25f, fading.BeginFade(1));
         float low = alpha();
         Run(0.25f);
         Assert.True(alpha() > low + 0.15f);

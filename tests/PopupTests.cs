@@ -82,7 +82,7 @@ public class PopupTests : GameTest
         Assert.Equal(0.9f, N.NotificationPanel.color.a, 2);
         N.HideProgressBar();
         Run(0.5f);
-        Assert.False(N.UIParentProgressBar.activeSelf);
+        Assert.False(N.UIParentProgressBar.activeSelf || N.canvas.activeSelf);
         Assert.True(N.NotificationPanel.color.a <= 0);
         N.ShowProgressBar(b => { });
         Run(0.5f);

@@ -275,7 +275,8 @@ namespace UnityApp.HouseAd
         {
             string json = HouseAdJson.FetchPreloadJson();
 
-            allPreloadedGamesAdList = HouseAdJson.Parse(json, out featuredAdfrequency);
+            // The bundled frequency is not kept, so it never replaces the remote one.
+            allPreloadedGamesAdList = HouseAdJson.Parse(json, out _);
             HouseAdDownloader.LoadPreloadedAd(allPreloadedGamesAdList, preloadedMoreGamesAdList, preloadFeaturedAdList);
 
             if (settings.GetMoreGameSortOrder() == HouseAdSettings.SortOrder.ASC)

@@ -17,7 +17,7 @@ namespace com.ralvetro.services.AdManager
         //Based on ios/android
         public AdNetworkName[] GetNetworkNamesByAdType(AdType type)
         {
-            AdPriority adPriority;
+            AdPriority adPriority = android;
 #if UNITY_ANDROID
             adPriority = android;
 #elif UNITY_IOS
@@ -29,7 +29,7 @@ namespace com.ralvetro.services.AdManager
         //Based on ios/android
         public AdPriority GetAdPriority()
         {
-            AdPriority adPriority;
+            AdPriority adPriority = android;
 #if UNITY_ANDROID
             adPriority = android;
 #elif UNITY_IOS
@@ -40,7 +40,7 @@ namespace com.ralvetro.services.AdManager
 
         public List<AdNetworkName> GetAllAdNetworkNames()
         {
-            return android.GetAllNetworks();
+            return GetAdPriority().GetAllNetworks();
         }
 
 

@@ -12,7 +12,7 @@ namespace com.ralvetro.services.AdManager
         //Based on ios/android
         public string GetPlatformBasedId()
         {
-            string platformId;
+            string platformId = android;
 #if UNITY_ANDROID
             platformId = android;
 #elif UNITY_IOS
