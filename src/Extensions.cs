@@ -35,13 +35,13 @@ public static class Extensions
         }, callback));
     }
 
-    public static void FadeAlpha(this Image spriteRenderer, MonoBehaviour mono, float duration, float start, float end, Action callback)
+    public static void FadeAlpha(this Image image, MonoBehaviour mono, float duration, float start, float end, Action callback)
     {
         
         mono.StartCoroutine(Enumerator(duration,
         delegate (float value)
         {
-            spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, Mathf.Lerp(start, end, value));
+            image.color = new Color(image.color.r, image.color.g, image.color.b, Mathf.Lerp(start, end, value));
         }, callback));
     }
 

@@ -194,10 +194,10 @@ public class FBActionHandler : MonoBehaviour
         {
             return;
         }
-        object scoresh;
-        if (result.ResultDictionary.TryGetValue("data", out scoresh))
+        object data;
+        if (result.ResultDictionary.TryGetValue("data", out data))
         {
-            FBManager.Instance.invitableFriendList = (List<object>)scoresh;
+            FBManager.Instance.invitableFriendList = (List<object>)data;
         }
     }
 

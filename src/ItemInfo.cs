@@ -23,6 +23,6 @@ public class ItemInfo : MonoBehaviour {
     /* ========================= BODY ============================= */
   
     public void Select() {
-        PurchaseManager.Insatnce.Select(this);
+        PurchaseManager.Instance.Select(this);
     }
 }

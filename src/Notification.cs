@@ -274,7 +274,7 @@ public class Notification : TimeScaleIndependentUpdate {
                 UIPAUSEImage.transform.localScale = PV.V_1_1_1;
                 UIWowImage.SetActive(false);
 
-                ShowingPopUP();
+                ShowingPopUpInstantly();
                 
                 break;
 			case TYPE.WOW:
@@ -442,7 +442,7 @@ public class Notification : TimeScaleIndependentUpdate {
     /// <summary>
     /// Instant show with no animation. The alpha of 220 is passed to the Alpha extension as given.
     /// </summary>
-    private void ShowingPopUP() {
+    private void ShowingPopUpInstantly() {
         canvas.SetActive(true);
         NotificationPanel.color = NotificationPanel.color.Alpha(220f);
         UIParentPopUp.transform.localScale = PV.V_1_1_1;

@@ -5,13 +5,13 @@ using UnityEngine;
 /// </summary>
 public class PurchaseManager : MonoBehaviour {
 
-    public static PurchaseManager Insatnce;
+    public static PurchaseManager Instance;
 
     public ItemInfo[] items;
 
     void Awake() {
-        if (Insatnce == null) {
-            Insatnce = this;
+        if (Instance == null) {
+            Instance = this;
         }
     }
 

@@ -5,7 +5,7 @@ using Xunit;
 public class StoreTests : GameTest
 {
     // Carpenter, Lumberjack, Builder (locked) are characters; Oak, Pine, Ebony (locked) woods.
-    static bool[] Chosen() => PurchaseManager.Insatnce.items.Select(i => i.selectImage.activeSelf).ToArray();
+    static bool[] Chosen() => PurchaseManager.Instance.items.Select(i => i.selectImage.activeSelf).ToArray();
 
     [Fact]
     public void SelectMovesTheChoiceWithinItsTypeAndItHoldsWhenTheStoreOpensAgain()
