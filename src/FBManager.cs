@@ -179,7 +179,7 @@ public class FBManager : MonoBehaviour {
 	void DealWithAppLink(IAppLinkResult result)
 	{
 		if (!System.String.IsNullOrEmpty(result.Url)) {
-			AppLinkURL = "" + result.Url + "";
+			AppLinkURL = result.Url;
 		}
 		else {
 			AppLinkURL = "https://fb.me/APP_LINK_ID";
@@ -335,11 +335,10 @@ public class FBManager : MonoBehaviour {
 		}
 
 		string title = Localize.Instance.GetTextValue(Localize.GetMemberName(() => Messages.challenge));
-		string textMessage = message;
 		data = "{\"challenge_score\":" + highScore + "}";
 		Instance.CheckFBNet (success => {
             if (success) {
-                FB.AppRequest ( message:textMessage,
+                FB.AppRequest ( message:message,
                                to: IDs,
                                filters: null,
                                maxRecipients: null,

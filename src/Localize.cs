@@ -183,8 +183,7 @@ public class Localize : MonoBehaviour {
     }
 
     public string GetTextWithVariableKey(string key) {
-        string name = key;
-        return currentLanguageKeyPair[name];
+        return currentLanguageKeyPair[key];
     }
 
     public string GetTextValue(string key) {

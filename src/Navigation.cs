@@ -43,11 +43,11 @@ public class Navigation : MonoBehaviour {
 	}
 
 	public void LoadLevel(LEVEL levelNo) {
-		StartCoroutine(Load(((int)(levelNo))));
+		StartCoroutine(Load((int)levelNo));
 	}
 
 	public void LoadLevelWithWait(LEVEL levelNo, float duration) {
-		StartCoroutine(Load((int)(levelNo), duration));
+		StartCoroutine(Load((int)levelNo, duration));
 	}
 		
 

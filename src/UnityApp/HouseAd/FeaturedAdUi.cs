@@ -140,7 +140,7 @@ namespace UnityApp.HouseAd
                 {
                     // Invoke looks the method up by name, so renaming InternalShow breaks the
                     // delayed path silently.
-                    self.Invoke("InternalShow", (float)(self.settings.featuredAdSettings.loadDelay));
+                    self.Invoke("InternalShow", self.settings.featuredAdSettings.loadDelay);
                 }
                 else
                 {
@@ -175,7 +175,7 @@ namespace UnityApp.HouseAd
                 for (int counter = 0; counter < listLength; counter++)
                 {
 
-                    float priorityRate = (float)(listAds[counter].featurePriority) / (float)totalPriority;
+                    float priorityRate = (float)listAds[counter].featurePriority / totalPriority;
 
                     if(randomValue <= priorityRate)
                     {

@@ -100,9 +100,7 @@ namespace UnityApp.HouseAd
             int adLength = allMoreGamesAd.Count;
 
             // One entry per ad: the given items first, then copies of the last one.
-            int length = adLength;
-
-            for (int counter = 0; counter < length; counter++)
+            for (int counter = 0; counter < adLength; counter++)
             {
                 MoreGameUiItem moreGameUiItem;
 
