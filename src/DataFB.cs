@@ -43,7 +43,7 @@ public class DataFB : MonoBehaviour {
             // With too little currency the gift is not sent; a sound plays and the currency
             // counter animates instead.
             SoundManager.Instance.PlaySound(SoundManager.Instance.notEnoughRuby); 
-            ContextMenu.Instance.rubyInfo.GetComponent<Animator>().SetTrigger("isTrigger");
+            ContextMenu.Instance.rubyInfo.GetComponent<Animator>().SetTrigger(CONSTANT.IS_TRIGGER);
         }
     }
 

@@ -567,7 +567,7 @@ public class Notification : TimeScaleIndependentUpdate {
 	/// </summary>
 	public void OneTimeWowPanda() {
         
-		if (PlayerPrefsX.GetBool("wow_pop_up_show_") == false) {
+		if (PlayerPrefsX.GetBool(CONSTANT.WOW_POP_UP_SHOW) == false) {
 
             if (ScoreManager.score >= CONSTRAIN.SCORE_TO_SHOW_WOW) {
 
@@ -575,7 +575,7 @@ public class Notification : TimeScaleIndependentUpdate {
 
                 OpenPopUp(Localize.Instance.GetTextValue(Localize.GetMemberName<string>(() => Messages.share)), Localize.Instance.GetTextValue(Localize.GetMemberName<string>(() => Messages.wow_panda)), TYPE.WOW);
 
-                PlayerPrefsX.SetBool("wow_pop_up_show_", true);
+                PlayerPrefsX.SetBool(CONSTANT.WOW_POP_UP_SHOW, true);
             }
 		}
 	}

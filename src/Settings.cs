@@ -98,8 +98,8 @@ public class Settings : MonoBehaviour
 
     public void CloseSetting()
     {
-        // Only closes in the scene with build index 0; elsewhere the call does nothing.
-        if (SceneManager.GetActiveScene().buildIndex == 0 && isSetting)
+        // Only closes in the GAMEPLAY scene, build index 0; elsewhere the call does nothing.
+        if (SceneManager.GetActiveScene().buildIndex == (int)Navigation.LEVEL.GAMEPLAY && isSetting)
         {
             ToggleSettings(isSettingClose =>
             {
