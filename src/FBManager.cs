@@ -11,13 +11,15 @@ public class FBManager : MonoBehaviour {
 
 	static FBManager _instance;
 
+	private const string DEFAULT_APP_LINK = "https://fb.me/APP_LINK_ID";
+
 	public static bool fbInitCalled = false;
 	public bool IsLoggedIn { get; set; }
 	public string ProfileName { get; set; }
 	public string ID { get; set; }
 	public string Score { get; set; }
 	public Sprite ProfilePic { get; set; }
-	public string AppLinkURL { get; set; } = "https://fb.me/APP_LINK_ID";
+	public string AppLinkURL { get; set; } = DEFAULT_APP_LINK;
 	public List<object> scoresList { get; set; }
 	public List<object> friendList { get; set; } //List of my friends playing this game
 	public List<object> invitableFriendList { get; set; }
@@ -182,7 +184,7 @@ public class FBManager : MonoBehaviour {
 			AppLinkURL = result.Url;
 		}
 		else {
-			AppLinkURL = "https://fb.me/APP_LINK_ID";
+			AppLinkURL = DEFAULT_APP_LINK;
 		}
 	}
 
